@@ -252,12 +252,12 @@ public class ButtonMove : MonoBehaviour
                 }
             }
             //後進
-            else if (insertionDistanceCheck < 0 && posIndex != 0)
+            else if (insertionDistanceCheck < 0)
             {
                 // Works with the magnitude from here on; translation uses the negated value to
                 // move backwards.
                 insertionDistanceCheck = -insertionDistanceCheck;
-                float distanceToNextIndex = (virtualEndoscope.transform.position - sortedWorldVertices[posIndex - 1]).magnitude; //次のポイント座標まで
+                float distanceToNextIndex = (virtualEndoscope.transform.position - sortedWorldVertices[posIndex]).magnitude; //次のポイント座標まで
                 if (insertionDistanceCheck <= distanceToNextIndex)
                 {
                     virtualEndoscope.transform.LookAt(sortedWorldVertices[posIndex + 1]);

@@ -223,11 +223,11 @@ public class CameraMoveCenter : MonoBehaviour
             }
         }
         //後進
-        else if (insertionDistanceCheck < 0 && posIndex != 0)
+        else if (insertionDistanceCheck < 0)
         {
             // Works with the magnitude from here on.
             insertionDistanceCheck = -insertionDistanceCheck;
-            float distanceToNextIndex = (virtualEndoscope.transform.position - sortedWorldVertices[posIndex - 1]).magnitude; //次のポイント座標まで
+            float distanceToNextIndex = (virtualEndoscope.transform.position - sortedWorldVertices[posIndex]).magnitude; //次のポイント座標まで
             if (insertionDistanceCheck <= distanceToNextIndex)
             {
                 virtualEndoscope.transform.LookAt(sortedWorldVertices[posIndex + 1]);

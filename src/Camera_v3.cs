@@ -235,12 +235,12 @@ public class Camera_v3 : MonoBehaviour
                 }
             }
             //後進
-            else if (insertionDistanceCheck < 0 && posIndex != 0)
+            else if (insertionDistanceCheck < 0)
             {
                 // Works with the magnitude from here on; the negated value moves the light
                 // backwards.
                 insertionDistanceCheck = -insertionDistanceCheck;
-                float distanceToNextIndex = (light_source.transform.position - sortedWorldVertices[posIndex - 1]).magnitude; //次のポイント座標まで
+                float distanceToNextIndex = (light_source.transform.position - sortedWorldVertices[posIndex]).magnitude; //次のポイント座標まで
                 if (insertionDistanceCheck <= distanceToNextIndex)
                 {
                     light_source.transform.LookAt(sortedWorldVertices[posIndex + 1]);
