@@ -123,7 +123,7 @@ namespace UnityEngine
         /// </summary>
         public void Translate(float x, float y, float z)
         {
-            position = position + Vector3.Times(right, x) + Vector3.Times(up, y) + Vector3.Times(forward, z);
+            position = localToWorldMatrix.MultiplyPoint3x4(new Vector3(x, y, z));
         }
 
         /// <summary>
