@@ -221,6 +221,7 @@ public class ButtonMove : MonoBehaviour
                 {
                     virtualEndoscope.transform.LookAt(sortedWorldVertices[posIndex + 1]);
                     virtualEndoscope.transform.Translate(0, 0, insertionDistanceCheck);
+                    lightSource.transform.position = virtualEndoscope.transform.position;
                 }
                 else
                 {
@@ -262,6 +263,7 @@ public class ButtonMove : MonoBehaviour
                 {
                     virtualEndoscope.transform.LookAt(sortedWorldVertices[posIndex + 1]);
                     virtualEndoscope.transform.Translate(0, 0, (-insertionDistanceCheck));
+                    lightSource.transform.position = virtualEndoscope.transform.position;
                 }
                 else
                 {

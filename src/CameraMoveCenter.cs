@@ -194,6 +194,7 @@ public class CameraMoveCenter : MonoBehaviour
             {
                 virtualEndoscope.transform.LookAt(sortedWorldVertices[posIndex + 1]);
                 virtualEndoscope.transform.Translate(0, 0, insertionDistanceCheck);
+                lightSource.transform.position = virtualEndoscope.transform.position;
             }
             else
             {
@@ -232,6 +233,7 @@ public class CameraMoveCenter : MonoBehaviour
             {
                 virtualEndoscope.transform.LookAt(sortedWorldVertices[posIndex + 1]);
                 virtualEndoscope.transform.Translate(0, 0, (-insertionDistanceCheck));
+                lightSource.transform.position = virtualEndoscope.transform.position;
             }
             else
             {

@@ -206,6 +206,7 @@ public class Camera_v3 : MonoBehaviour
                 {
                     light_source.transform.LookAt(sortedWorldVertices[posIndex + 1]);
                     light_source.transform.Translate(0, 0, insertionDistanceCheck);
+                    virtul_endscope.transform.position = light_source.transform.position;
                 }
                 else
                 {
@@ -245,6 +246,7 @@ public class Camera_v3 : MonoBehaviour
                 {
                     light_source.transform.LookAt(sortedWorldVertices[posIndex + 1]);
                     light_source.transform.Translate(0, 0, (-insertionDistanceCheck));
+                    virtul_endscope.transform.position = light_source.transform.position;
                 }
                 else
                 {

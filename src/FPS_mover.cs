@@ -28,14 +28,15 @@ public class FPS_mover : MonoBehaviour
 
     void cameracon()
     {
-        // Yaw and pitch are applied as separate local rotations, so roll can build up over time.
+        // Yaw turns about the world's vertical axis and pitch about the camera's own, so no roll
+        // builds up.
         float x = Input.GetAxis("Mouse X");
         float y = Input.GetAxis("Mouse Y");
 
         x *= x_sensi;
         y *= y_sensi;
 
-        camera.transform.Rotate(0, x, 0);
+        camera.transform.Rotate(0, x, 0, Space.World);
         camera.transform.Rotate(-y, 0, 0);
     }
 }

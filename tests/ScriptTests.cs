@@ -67,11 +67,20 @@ public class ScriptTests : IDisposable
         WriteCsv("-1.58");
         Program.Play("", onClick);
         AssertOnLineAt(8.995f, Endoscope);
+        WriteCsv("10"); // to the last point
+        Program.Play("", onClick);
+        WriteCsv("-0.5"); // back from it
+        Program.Play("", onClick);
+        AssertOnLineAt(34.935f, Endoscope);
+        WriteCsv("-0.4"); // back inside one segment
+        Program.Play("", onClick);
+        AssertOnLineAt(30.884f, Light);
     }
 
     [Theory]
     [InlineData(8.995f, "2.468", "-1.58")] // back across a point
     [InlineData(34.935f, "10", "-0.5")] // forward stops at the last point, then back from it
+    [InlineData(5.065f, "0.5")] // forward inside the first segment
     [InlineData(0f, "1.5", "-1", "-0.3", "-1")] // back inside the first segment, then stops at the first point
     public void CameraMoveCenterWalksForwardAndBackFromTheFirstTick(float x, params string[] values)
     {
@@ -98,10 +107,14 @@ public class ScriptTests : IDisposable
 
         Program.Play("down", onClick);
         AssertOnLineAt(10, Light);
-        AssertOnLineAt(10.5f, Endoscope); // no point passed
+        AssertOnLineAt(10, Endoscope); // no point passed
         Program.Play("down", onClick);
         AssertOnLineAt(9.5f, Light);
         AssertOnLineAt(9.5f, Endoscope);
+
+        for (int i = 0; i < 70; i++) { Program.Play("up", onClick); }
+        Program.Play("down", onClick); // back from the last point
+        AssertOnLineAt(39.5f, Light);
     }
 
     [Fact]
@@ -116,6 +129,9 @@ public class ScriptTests : IDisposable
         Assert.Equal(0.866f, Endoscope.forward.x, 0.001f);
         Assert.Equal(0.5f, Endoscope.forward.y, 0.001f);
         Assert.Equal(0, Endoscope.forward.z, 0.001f);
+        Program.Play("drag 90 0", null); // turns about the vertical, keeping the pitch
+        Assert.Equal(0.5f, Endoscope.forward.y, 0.001f);
+        Assert.Equal(-0.866f, Endoscope.forward.z, 0.001f);
     }
 
     [Fact]

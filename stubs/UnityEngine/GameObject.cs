@@ -94,6 +94,8 @@ namespace UnityEngine
         public float rate;
     }
 
+    public enum Space { World, Self }
+
     public class Transform : Component
     {
         public Vector3 position { get; set; }
@@ -134,6 +136,17 @@ namespace UnityEngine
             Turn(up, yAngle);
             Turn(right, xAngle);
             Turn(forward, zAngle);
+        }
+
+        /// <summary>
+        /// Turns in degrees about the object's own axes or, with Space.World, about the world's.
+        /// </summary>
+        public void Rotate(float xAngle, float yAngle, float zAngle, Space relativeTo)
+        {
+            if (relativeTo == Space.Self) { Rotate(xAngle, yAngle, zAngle); return; }
+            Turn(new Vector3(0, 0, 1), zAngle);
+            Turn(new Vector3(1, 0, 0), xAngle);
+            Turn(new Vector3(0, 1, 0), yAngle);
         }
 
         private void Turn(Vector3 axis, float degrees)
