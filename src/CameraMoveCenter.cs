@@ -87,7 +87,7 @@ public class CameraMoveCenter : MonoBehaviour
         if (File.Exists(pathToCSV)) //ファイルが存在する
         {
             var result = new List<string>();
-            var reader = new StreamReader(pathToCSV);
+            using var reader = new StreamReader(pathToCSV);
             while (!reader.EndOfStream)
             {
                 var line = reader.ReadLine();

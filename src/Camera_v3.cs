@@ -98,7 +98,7 @@ public class Camera_v3 : MonoBehaviour
         if (File.Exists(pathToCSV)) //ファイルが存在する
         {
             var result = new List<string>();
-            var reader = new StreamReader(pathToCSV);
+            using var reader = new StreamReader(pathToCSV);
             while (!reader.EndOfStream)
             {
                 var line = reader.ReadLine();
